@@ -1,0 +1,277 @@
+// Stand-in for Unity's engine (not Unity itself): renderers, assets, particles, world text and audio as
+// plain holders that keep what is set. Nothing is drawn and no sound reaches a device; played clips are
+// listed in Engine.PlayedClips.
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}
+
+namespace UnityEngine
+{
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAlignment { Left, Center, Right }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum ParticleSystemShapeType { Sphere = 0, Circle = 10 }
+    public enum ParticleSystemSimulationSpace { Local, World }
+    public enum ParticleSystemNoiseQuality { Low, Medium, High }
+    public enum ParticleSystemRenderMode { Billboard, Stretch }
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+
+    public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
+    public class Material : Object
+    {
+        public Material(Shader shader) { name = shader?.name; }
+        public Color color { get; set; } = Color.white;
+        public Texture mainTexture { get; set; }
+    }
+    public class Texture : Object
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int anisoLevel { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+    }
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height) { }
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length; i++) pixels[i] = new Color(colors[i].r / 255f, colors[i].g / 255f, colors[i].b / 255f, colors[i].a / 255f); }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+    }
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite { texture = texture, name = texture?.name }; }
+    }
+    public class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; }
+        public int[] triangles { get; set; }
+        public Color[] colors { get; set; }
+        public Vector2[] uv { get; set; }
+        public void MarkDynamic() { }
+        public void RecalculateBounds() { }
+    }
+    public class Font : Object
+    {
+        public Material material { get; set; }
+        public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size) { return new Font { name = fontnames[0], material = new Material(Shader.Find("GUI/Text Shader")) }; }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool receiveShadows { get; set; } = true;
+        public int sortingOrder { get; set; }
+        public Material sharedMaterial { get; set; }
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
+    }
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+    }
+    public class MeshRenderer : Renderer { }
+    public class MeshFilter : Component { public Mesh sharedMesh { get; set; } }
+    public class LineRenderer : Renderer
+    {
+        readonly List<Vector3> points = new List<Vector3>();
+        public bool loop { get; set; }
+        public bool useWorldSpace { get; set; } = true;
+        public float startWidth { get; set; } = 1;
+        public float endWidth { get; set; } = 1;
+        public float widthMultiplier { get; set; } = 1;
+        public int numCapVertices { get; set; }
+        public int numCornerVertices { get; set; }
+        public Gradient colorGradient { get; set; }
+        public int positionCount { get => points.Count; set { while (points.Count < value) points.Add(Vector3.zero); points.RemoveRange(value, points.Count - value); } }
+        public void SetPosition(int index, Vector3 position) { points[index] = position; }
+    }
+    public class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5;
+        public float startWidth { get; set; } = 1;
+        public float endWidth { get; set; } = 1;
+        public float minVertexDistance { get; set; } = .1f;
+        public int numCapVertices { get; set; }
+        public int numCornerVertices { get; set; }
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+    }
+    public class ParticleSystemRenderer : Renderer
+    {
+        public ParticleSystemRenderMode renderMode { get; set; }
+        public float lengthScale { get; set; } = 2;
+        public float velocityScale { get; set; }
+        public Material trailMaterial { get; set; }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+        public float characterSize { get; set; } = 1;
+        public int fontSize { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Font font { get; set; }
+        public FontStyle fontStyle { get; set; }
+        public TextAlignment alignment { get; set; }
+        public TextAnchor anchor { get; set; }
+    }
+
+    /// <summary>Module values live in the system, as Unity's module structs write through to it.</summary>
+    public class ParticleSystem : Component
+    {
+        internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        public bool isPlaying { get; private set; } = true;
+        public void Play() { isPlaying = true; }
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { isPlaying = false; }
+        public MainModule main => new MainModule { s = this };
+        public EmissionModule emission => new EmissionModule { s = this };
+        public ShapeModule shape => new ShapeModule { s = this };
+        public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule { s = this };
+        public SizeOverLifetimeModule sizeOverLifetime => new SizeOverLifetimeModule { s = this };
+        public VelocityOverLifetimeModule velocityOverLifetime => new VelocityOverLifetimeModule { s = this };
+        public NoiseModule noise => new NoiseModule { s = this };
+        public TrailModule trails => new TrailModule { s = this };
+
+        internal T Get<T>(string module, string name) { return values.TryGetValue(module + "." + name, out var v) ? (T)v : default; }
+        internal void Set(string module, string name, object value) { values[module + "." + name] = value; }
+
+        public struct MinMaxCurve
+        {
+            public float constantMin, constantMax, curveMultiplier; public AnimationCurve curve;
+            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; curveMultiplier = 0; curve = null; }
+            public MinMaxCurve(float multiplier, AnimationCurve curve) { constantMin = constantMax = 0; curveMultiplier = multiplier; this.curve = curve; }
+            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant, constant); }
+        }
+        public struct MinMaxGradient
+        {
+            public Color colorMin, colorMax; public Gradient gradient;
+            public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; gradient = null; }
+            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color, color); }
+            public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient { gradient = gradient }; }
+        }
+        public struct Burst { public float time; public short count; public Burst(float time, short count) { this.time = time; this.count = count; } }
+
+        public struct MainModule
+        {
+            internal ParticleSystem s;
+            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("main", n); }
+            void S(object v, [CallerMemberName] string n = null) { s.Set("main", n, v); }
+            public bool loop { get => G<bool>(); set => S(value); }
+            public float duration { get => G<float>(); set => S(value); }
+            public int maxParticles { get => G<int>(); set => S(value); }
+            public MinMaxCurve gravityModifier { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve startLifetime { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve startRotation { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve startSize { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve startSpeed { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxGradient startColor { get => G<MinMaxGradient>(); set => S(value); }
+            public ParticleSystemSimulationSpace simulationSpace { get => G<ParticleSystemSimulationSpace>(); set => S(value); }
+        }
+        public struct EmissionModule
+        {
+            internal ParticleSystem s;
+            public MinMaxCurve rateOverTime { get => s.Get<MinMaxCurve>("emission", "rate"); set => s.Set("emission", "rate", value); }
+            public void SetBursts(Burst[] bursts) { s.Set("emission", "bursts", bursts); }
+        }
+        public struct ShapeModule
+        {
+            internal ParticleSystem s;
+            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("shape", n); }
+            void S(object v, [CallerMemberName] string n = null) { s.Set("shape", n, v); }
+            public float radius { get => G<float>(); set => S(value); }
+            public float radiusThickness { get => G<float>(); set => S(value); }
+            public ParticleSystemShapeType shapeType { get => G<ParticleSystemShapeType>(); set => S(value); }
+        }
+        public struct ColorOverLifetimeModule
+        {
+            internal ParticleSystem s;
+            public bool enabled { get => s.Get<bool>("color", "enabled"); set => s.Set("color", "enabled", value); }
+            public MinMaxGradient color { get => s.Get<MinMaxGradient>("color", "color"); set => s.Set("color", "color", value); }
+        }
+        public struct SizeOverLifetimeModule
+        {
+            internal ParticleSystem s;
+            public bool enabled { get => s.Get<bool>("size", "enabled"); set => s.Set("size", "enabled", value); }
+            public MinMaxCurve size { get => s.Get<MinMaxCurve>("size", "size"); set => s.Set("size", "size", value); }
+        }
+        public struct VelocityOverLifetimeModule
+        {
+            internal ParticleSystem s;
+            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("velocity", n); }
+            void S(object v, [CallerMemberName] string n = null) { s.Set("velocity", n, v); }
+            public bool enabled { get => G<bool>(); set => S(value); }
+            public MinMaxCurve x { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve y { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve radial { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve orbitalZ { get => G<MinMaxCurve>(); set => S(value); }
+            public ParticleSystemSimulationSpace space { get => G<ParticleSystemSimulationSpace>(); set => S(value); }
+        }
+        public struct NoiseModule
+        {
+            internal ParticleSystem s;
+            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("noise", n); }
+            void S(object v, [CallerMemberName] string n = null) { s.Set("noise", n, v); }
+            public bool enabled { get => G<bool>(); set => S(value); }
+            public float frequency { get => G<float>(); set => S(value); }
+            public MinMaxCurve strength { get => G<MinMaxCurve>(); set => S(value); }
+            public MinMaxCurve scrollSpeed { get => G<MinMaxCurve>(); set => S(value); }
+            public ParticleSystemNoiseQuality quality { get => G<ParticleSystemNoiseQuality>(); set => S(value); }
+        }
+        public struct TrailModule
+        {
+            internal ParticleSystem s;
+            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("trails", n); }
+            void S(object v, [CallerMemberName] string n = null) { s.Set("trails", n, v); }
+            public bool enabled { get => G<bool>(); set => S(value); }
+            public bool dieWithParticles { get => G<bool>(); set => S(value); }
+            public bool inheritParticleColor { get => G<bool>(); set => S(value); }
+            public bool sizeAffectsWidth { get => G<bool>(); set => S(value); }
+            public float ratio { get => G<float>(); set => S(value); }
+            public MinMaxCurve lifetime { get => G<MinMaxCurve>(); set => S(value); }
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        float[] data;
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+        public float length => samples / (float)frequency;
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
+        }
+        public bool SetData(float[] data, int offsetSamples) { System.Array.Copy(data, 0, this.data, offsetSamples * channels, System.Math.Min(data.Length, this.data.Length - offsetSamples * channels)); return true; }
+    }
+    public class AudioListener : Behaviour { }
+    public class AudioSource : Behaviour
+    {
+        float startedAt = float.NaN;
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool spatialize { get; set; }
+        public float volume { get; set; } = 1;
+        public float panStereo { get; set; }
+        public float spatialBlend { get; set; }
+        public float dopplerLevel { get; set; } = 1;
+        public float spread { get; set; }
+        public bool isPlaying => clip && (loop || Time.unscaledTime - startedAt < clip.length);
+        public void Play() { startedAt = Time.unscaledTime; Engine.PlayedClips.Add(clip); }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { Engine.PlayedClips.Add(clip); }
+    }
+}
