@@ -407,7 +407,9 @@ namespace DefenseMap
             SaveGrowth();
             Hud.ShowEnd("防守成功\n永久升级成长每项 +" + iterationGain + "\n永久天赋点 +" + bonusPoints);
         }
-        public void Restart() { Time.timeScale = 1; SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex); }
+        // No scene holds the controller and Boot runs once per launch, so the reloaded scene boots again.
+        public void Restart() { Time.timeScale = 1; SceneManager.sceneLoaded += BootReloaded; SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex); }
+        static void BootReloaded(Scene scene, LoadSceneMode mode) { SceneManager.sceneLoaded -= BootReloaded; Boot(); }
     }
 
     /// <summary>

@@ -33,7 +33,7 @@ namespace UnityEngine
         public static void Launch(Assembly game)
         {
             DestroyScene();
-            Coroutines.Clear(); pendingDestroys.Clear(); pointed.Clear(); PlayedClips.Clear();
+            Coroutines.Clear(); pendingDestroys.Clear(); sceneReload = false; pointed.Clear(); PlayedClips.Clear();
             Input.Reset(); PlayerPrefs.Reload(); SceneManager.Reset();
             Time.timeScale = 1;
             var methods = game.GetTypes().SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -252,7 +252,8 @@ namespace UnityEngine.SceneManagement
     {
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() { return new Scene { buildIndex = 0 }; }
-        /// <summary>At the end of the frame every GameObject of the scene is destroyed; the scene holds none.</summary>
+        /// <summary>At the end of the frame every GameObject of the scene is destroyed and the scene, which holds
+        /// none, is loaded again.</summary>
         public static void LoadScene(int sceneBuildIndex) { Engine.sceneReload = true; }
         internal static void Loaded() { sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single); }
         internal static void Reset() { sceneLoaded = null; }
