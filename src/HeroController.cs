@@ -460,7 +460,7 @@ public class HeroController : MonoBehaviour
         {
             // Rebirths multiply per-level growth by 30% each, so levels gained after rebirth grow
             // faster.
-            Experience-=NeededExperience;Level++;float growthMultiplier=1+GameBootstrap.Instance.Rebirths*.3f;levelHp+=Mathf.FloorToInt((100+GameBootstrap.Instance.Growth.hp)*growthMultiplier);levelAttack+=Mathf.FloorToInt((10+GameBootstrap.Instance.Growth.attack)*growthMultiplier);levelDefense+=Mathf.FloorToInt((3+GameBootstrap.Instance.Growth.defense)*growthMultiplier);NeededExperience=Mathf.FloorToInt(NeededExperience*1.05f);if(Level%20==0)SkillPoints++;RecalculateStats(false);
+            Experience-=NeededExperience;Level++;float growthMultiplier=1+GameBootstrap.Instance.Rebirths*.3f;levelHp+=Mathf.FloorToInt((100+GameBootstrap.Instance.Growth.hp)*growthMultiplier);levelAttack+=Mathf.FloorToInt((10+GameBootstrap.Instance.Growth.attack)*growthMultiplier);levelDefense+=Mathf.FloorToInt((3+GameBootstrap.Instance.Growth.defense)*growthMultiplier);NeededExperience=(int)(NeededExperience*1.05);if(Level%20==0)SkillPoints++;RecalculateStats(false);
         }
     }
     public bool Rebirth()

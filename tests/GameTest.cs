@@ -47,6 +47,12 @@ namespace DefenseMap.Tests
         }
         /// <summary>Walks up from the base to the first training gate.</summary>
         protected static void EnterFirstRoom() { Hold(KeyCode.W, 2.6f); Wait(.1f); Assert.Equal(0, Game.CurrentRoom); }
+        /// <summary>Kills count enemies, each worth gold, in the last training room (they stand still while the hero is elsewhere).</summary>
+        protected static void Kill(int count = 1, int gold = 0, int experience = 0)
+        {
+            for (int i = 0; i < count; i++)
+                Game.SpawnEnemy(new EnemyStats(EnemyKind.Training, 1, 0, 0, 0, experience, gold, 10), 4, GameData.Rooms[4].center).TakeDamage(10);
+        }
         protected static EnemyController[] Enemies(int room) { return EnemyController.Active.Where(e => e && e.Room == room).ToArray(); }
     }
 }
