@@ -74,8 +74,10 @@ namespace UnityEngine
         public static bool Click(string text)
         {
             var buttons = Shown().SelectMany(g => g.components.OfType<Button>()).Where(b => b && b.enabled && b.interactable).ToList();
+            // Else a button beside a label that shows the text, on the card around both.
             var button = buttons.FirstOrDefault(b => Shows(b.gameObject, text))
-                ?? buttons.FirstOrDefault(b => b.transform.parent != null && Shows(b.transform.parent.gameObject, text));
+                ?? Shown().SelectMany(g => g.components.OfType<Text>()).Where(t => t.enabled && t.text.Contains(text) && t.transform.parent != null)
+                    .SelectMany(t => buttons.Where(b => b.transform.parent == t.transform.parent)).FirstOrDefault();
             button?.onClick.Invoke();
             return button != null;
         }
