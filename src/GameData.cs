@@ -81,7 +81,7 @@ namespace DefenseMap
         {
             // Difficulty 3 rounds the count up after a 1.2x increase, so 100 becomes 120 and 5
             // becomes 6. Single bosses pass scaleCount false to stay at one.
-            int amount = difficulty == 3 && scaleCount ? Mathf.CeilToInt(count * 1.2f) : count;
+            int amount = difficulty == 3 && scaleCount ? Mathf.CeilToInt(count * 12 / 10f) : count;
             value = Scale(value, difficulty);
             // The same scaled struct value is added amount times.
             for (int i = 0; i < amount; i += 1) list.Add(value);
