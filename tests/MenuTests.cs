@@ -98,7 +98,7 @@ namespace DefenseMap.Tests
             Press(KeyCode.V);
             Assert.Equal(0, Time.timeScale);
             Assert.Contains("天赋树", Screen);
-            Click("关闭 V");
+            Press(KeyCode.V);
             Assert.Equal(1, Time.timeScale);
             Assert.DoesNotContain("剩余天赋点", Screen);
         }

@@ -117,9 +117,12 @@ namespace DefenseMap.Tests
         [Fact]
         public void ExperienceRaisesLevelsAndRebirthStartsAgainWithMoreGrowth()
         {
+            PlayerPrefs.SetString("DefenseMap.Growth", "{\"hp\":2,\"attack\":2,\"defense\":2,\"clears\":1,\"talentPoints\":3000,\"talentPointBase\":3000}");
+            PlayerPrefs.Save();
+            Launch();
             StartRun();
             Hero.GainExperience(100);
-            Assert.Equal((2, 105, 1100, 110, 103), (Hero.Level, Hero.NeededExperience, Hero.MaxHp, Hero.Attack, Hero.Defense));
+            Assert.Equal((2, 105, 1102, 112, 105), (Hero.Level, Hero.NeededExperience, Hero.MaxHp, Hero.Attack, Hero.Defense));
             while (Hero.Level < 100) Hero.GainExperience(Hero.NeededExperience - Hero.Experience);
             Assert.Equal(1 + 5, Hero.SkillPoints);
             Press(KeyCode.R);
@@ -128,7 +131,7 @@ namespace DefenseMap.Tests
             Press(KeyCode.R);
             Assert.Equal((1, 1, 0, 1, 1000), (Hero.Level, Game.Rebirths, Game.RebirthBooks, Hero.SkillPoints, Hero.MaxHp));
             Hero.GainExperience(100);
-            Assert.Equal(1130, Hero.MaxHp);
+            Assert.Equal(1000 + 132, Hero.MaxHp);
         }
 
         [Fact]

@@ -177,6 +177,28 @@ namespace DefenseMap.Tests
             Hero.Invulnerable(0);
             Hero.TakeDamage(1130);
             Assert.Equal(1000 - 990, Hero.Hp);
+            Hero.RecalculateStats(true);
+            Hero.TakeDamage(300, 1);
+            Assert.Equal(1000 - 336, Hero.Hp);
+        }
+
+        [Fact]
+        public void FieldEnemiesStrikeTheHeroOnTheFieldElseTheBaseAndRangedOnesByProjectile()
+        {
+            StartRun();
+            Wait(2);
+            var melee = Game.SpawnEnemy(new EnemyStats(EnemyKind.Normal, 1000000, 0, 500, 0, 0, 0, 10), -1, (Vector2)Hero.transform.position + Vector2.right * 30);
+            Wait(1.1f);
+            Assert.True(Hero.Hp < Hero.MaxHp);
+            Assert.Equal(10000, Game.Home.Hp);
+            melee.Despawn();
+            EnterFirstRoom();
+            Game.SpawnEnemy(new EnemyStats(EnemyKind.Ranged, 1000000, 0, 500, 0, 0, 0, 100), -1, GameData.Base + Vector2.down * 160);
+            Engine.Frame();
+            Assert.Single(Object.FindObjectsOfType<EnemyAttackProjectile>());
+            Assert.Equal(10000, Game.Home.Hp);
+            Wait(1);
+            Assert.InRange(Game.Home.Hp, 9400, 9600);
         }
 
         [Fact]
