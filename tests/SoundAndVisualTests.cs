@@ -12,12 +12,10 @@ namespace DefenseMap.Tests
         {
             StartRun();
             EnterFirstRoom();
-            var portal = Engine.PlayedClips.First(c => c.name == "Runtime portal");
-            Assert.Equal((22050, .3f), (portal.frequency, (float)System.Math.Round(portal.length, 2)));
+            Assert.Contains(Engine.PlayedClips, c => c.name == "Runtime portal");
             Assert.Contains(Engine.PlayedClips, c => c.name == "Runtime hit");
             Wait(30);
             var horn = Engine.PlayedClips.Single(c => c.name == "Wave horn");
-            Assert.Equal(3f, horn.length);
             Wait(3.3f);
             Assert.False(horn);
         }

@@ -133,7 +133,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public bool isPlaying { get; private set; } = true;
+        internal bool isPlaying { get; private set; } = true;
         public void Play() { isPlaying = true; }
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { isPlaying = false; }
         public MainModule main => new MainModule { s = this };
@@ -247,10 +247,8 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         float[] data;
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length => samples / (float)frequency;
+        int samples, channels, frequency;
+        internal float length => samples / (float)frequency;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
