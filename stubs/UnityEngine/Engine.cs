@@ -76,7 +76,7 @@ namespace UnityEngine
             var buttons = Shown().SelectMany(g => g.components.OfType<Button>()).Where(b => b && b.enabled && b.interactable).ToList();
             // Else a button beside a label that shows the text, on the card around both.
             var button = buttons.FirstOrDefault(b => Shows(b.gameObject, text))
-                ?? Shown().SelectMany(g => g.components.OfType<Text>()).Where(t => t.enabled && t.text.Contains(text) && t.transform.parent != null)
+                ?? Shown().SelectMany(g => g.components.OfType<Text>()).Where(t => Shows(t, text) && t.transform.parent != null)
                     .SelectMany(t => buttons.Where(b => b.transform.parent == t.transform.parent)).FirstOrDefault();
             button?.onClick.Invoke();
             return button != null;
@@ -109,7 +109,8 @@ namespace UnityEngine
             return list.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => Regex.Replace(s, "</?(color|size|b|i)(=[^>]*)?>", "")).ToList();
         }
 
-        static bool Shows(GameObject g, string text) { return Hierarchy(g).Where(x => x.activeInHierarchy).SelectMany(x => x.components.OfType<Text>()).Any(t => t.enabled && t.text != null && t.text.Contains(text)); }
+        static bool Shows(GameObject g, string text) { return Hierarchy(g).Where(x => x.activeInHierarchy).SelectMany(x => x.components.OfType<Text>()).Any(t => Shows(t, text)); }
+        static bool Shows(Text t, string text) { return t.enabled && t.text != null && t.text.Contains(text); }
         static IEnumerable<GameObject> Shown() { return Objects.Where(g => g.transform.parent == null).ToList().SelectMany(Hierarchy).Where(g => g.activeInHierarchy); }
         internal static IEnumerable<GameObject> Hierarchy(GameObject root)
         {

@@ -55,7 +55,6 @@ namespace UnityEngine
         internal Component AddComponent(Type type)
         {
             if (type == typeof(Transform)) return transform;
-            if (type == typeof(RectTransform) && transform is RectTransform) return transform;
             if ((type == typeof(RectTransform) || type.Namespace == "UnityEngine.UI" || type == typeof(Canvas)) && !(transform is RectTransform))
             {
                 // A RectTransform replaces the Transform in place, as Unity's RequireComponent does.
@@ -65,8 +64,8 @@ namespace UnityEngine
                 rect.gameObject = this;
                 transform.destroyed = true;
                 transform = rect;
-                if (type == typeof(RectTransform)) return rect;
             }
+            if (type == typeof(RectTransform)) return transform;
             if (type.IsDefined(typeof(DisallowMultipleComponent), true) && components.Any(type.IsInstanceOfType)) return null;
             var component = (Component)Activator.CreateInstance(type, true);
             Attach(component);
