@@ -8,7 +8,7 @@ namespace DefenseMap { public class HomingProjectile : MonoBehaviour { HeroContr
             // Hits are tested along the segment swept this frame, not just at the end point, so a
             // fast projectile cannot skip over an enemy between frames. Big projectiles use
             // halfWidth as the hit radius; all others use 25.
-            foreach(var e in EnemyController.Active){ if(!e||e.Dead||e.Room!=GameBootstrap.Instance.CurrentRoom||hit.Contains(e.GetInstanceID()))continue; if(shared!=null&&shared.ContainsKey(e.GetInstanceID())&&shared[e.GetInstanceID()]>=cap)continue; float radius=big?halfWidth:25f;
+            foreach(var e in EnemyController.Active.ToArray()){ if(!e||e.Dead||e.Room!=GameBootstrap.Instance.CurrentRoom||hit.Contains(e.GetInstanceID()))continue; if(shared!=null&&shared.ContainsKey(e.GetInstanceID())&&shared[e.GetInstanceID()]>=cap)continue; float radius=big?halfWidth:25f;
                 if(DistanceToSegment(e.transform.position,start,end)>radius) continue;
                 // A fireball never deals direct damage; touching any enemy detonates it at that
                 // enemy's position and ends this frame's work.

@@ -15,12 +15,23 @@ namespace DefenseMap.Tests
     {
         protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "defensemap-test-" + Guid.NewGuid() + ".json");
 
+        readonly TextWriter standardError = Console.Error;
+        readonly StringWriter log = new StringWriter();
+
+        /// <summary>The stand-in's Debug.LogException writes to standard error: a test fails when the game logged an exception.</summary>
         protected GameTest()
         {
+            Console.SetError(log);
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefsPath);
             Launch();
         }
-        public void Dispose() { File.Delete(prefsPath); }
+        public void Dispose()
+        {
+            Console.SetError(standardError);
+            File.Delete(prefsPath);
+            standardError.Write(log);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
 
         /// <summary>A new launch; Localization's once-per-launch load is made to run again, as a new process would.</summary>
         protected static void Launch()
@@ -52,6 +63,14 @@ namespace DefenseMap.Tests
         {
             for (int i = 0; i < count; i++)
                 Game.SpawnEnemy(new EnemyStats(EnemyKind.Training, 1, 0, 0, 0, experience, gold, 10), 4, GameData.Rooms[4].center).TakeDamage(10);
+        }
+        /// <summary>Puts the mouse over a point of the world.</summary>
+        protected static void Aim(Vector2 point)
+        {
+            Camera cam = Camera.main;
+            Vector2 offset = point - (Vector2)cam.transform.position;
+            Engine.SetMouse((cam.rect.x + cam.rect.width * (offset.x / (cam.orthographicSize * cam.aspect) * .5f + .5f)) * 1600,
+                (cam.rect.y + cam.rect.height * (offset.y / cam.orthographicSize * .5f + .5f)) * 900);
         }
         protected static EnemyController[] Enemies(int room) { return EnemyController.Active.Where(e => e && e.Room == room).ToArray(); }
     }

@@ -171,14 +171,27 @@ namespace DefenseMap.Tests
             Hero.GainExperience(100000);
             Click("冰冻术");
             var target = Enemies(0).OrderByDescending(e => Vector2.Distance(e.transform.position, Hero.transform.position)).First();
-            Camera cam = Camera.main;
-            Vector3 offset = target.transform.position - cam.transform.position;
-            Engine.SetMouse((cam.rect.x + cam.rect.width * (offset.x / (cam.orthographicSize * cam.aspect) * .5f + .5f)) * 1600,
-                (cam.rect.y + cam.rect.height * (offset.y / cam.orthographicSize * .5f + .5f)) * 900);
+            Aim(target.transform.position);
             int hp = target.Hp;
             Press(KeyCode.Alpha3);
             Assert.True(target.Hp < hp);
             Assert.Contains("眩晕", Screen);
+        }
+
+        [Fact]
+        public void APiercingArrowKillsEveryWeakEnemyOnItsPath()
+        {
+            StartRun(heroClass: "弓箭手");
+            EnterFirstRoom();
+            Hero.GainExperience(100000);
+            Click("穿梭箭");
+            Vector2 start = Hero.transform.position;
+            foreach (var e in Enemies(0)) e.Despawn();
+            var line = Enumerable.Range(1, 6).Select(i => Game.SpawnEnemy(new EnemyStats(EnemyKind.Training, 1, 0, 0, 0, 0, 0, 10), 0, start + Vector2.right * 60 * i)).ToArray();
+            Aim(start + Vector2.right * 300);
+            Press(KeyCode.Alpha4);
+            Wait(2);
+            Assert.All(line, e => Assert.True(e.Dead));
         }
 
         [Fact]
