@@ -145,8 +145,9 @@ namespace UnityEngine
         public NoiseModule noise => new NoiseModule { s = this };
         public TrailModule trails => new TrailModule { s = this };
 
-        internal T Get<T>(string module, string name) { return values.TryGetValue(module + "." + name, out var v) ? (T)v : default; }
-        internal void Set(string module, string name, object value) { values[module + "." + name] = value; }
+        // Keyed by module and the calling property's name.
+        internal T Get<T>(string module, [CallerMemberName] string name = null) { return values.TryGetValue(module + "." + name, out var v) ? (T)v : default; }
+        internal void Set(string module, object value, [CallerMemberName] string name = null) { values[module + "." + name] = value; }
 
         public struct MinMaxCurve
         {
@@ -167,80 +168,70 @@ namespace UnityEngine
         public struct MainModule
         {
             internal ParticleSystem s;
-            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("main", n); }
-            void S(object v, [CallerMemberName] string n = null) { s.Set("main", n, v); }
-            public bool loop { get => G<bool>(); set => S(value); }
-            public float duration { get => G<float>(); set => S(value); }
-            public int maxParticles { get => G<int>(); set => S(value); }
-            public MinMaxCurve gravityModifier { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve startLifetime { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve startRotation { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve startSize { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve startSpeed { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxGradient startColor { get => G<MinMaxGradient>(); set => S(value); }
-            public ParticleSystemSimulationSpace simulationSpace { get => G<ParticleSystemSimulationSpace>(); set => S(value); }
+            public bool loop { get => s.Get<bool>("main"); set => s.Set("main", value); }
+            public float duration { get => s.Get<float>("main"); set => s.Set("main", value); }
+            public int maxParticles { get => s.Get<int>("main"); set => s.Set("main", value); }
+            public MinMaxCurve gravityModifier { get => s.Get<MinMaxCurve>("main"); set => s.Set("main", value); }
+            public MinMaxCurve startLifetime { get => s.Get<MinMaxCurve>("main"); set => s.Set("main", value); }
+            public MinMaxCurve startRotation { get => s.Get<MinMaxCurve>("main"); set => s.Set("main", value); }
+            public MinMaxCurve startSize { get => s.Get<MinMaxCurve>("main"); set => s.Set("main", value); }
+            public MinMaxCurve startSpeed { get => s.Get<MinMaxCurve>("main"); set => s.Set("main", value); }
+            public MinMaxGradient startColor { get => s.Get<MinMaxGradient>("main"); set => s.Set("main", value); }
+            public ParticleSystemSimulationSpace simulationSpace { get => s.Get<ParticleSystemSimulationSpace>("main"); set => s.Set("main", value); }
         }
         public struct EmissionModule
         {
             internal ParticleSystem s;
-            public MinMaxCurve rateOverTime { get => s.Get<MinMaxCurve>("emission", "rate"); set => s.Set("emission", "rate", value); }
-            public void SetBursts(Burst[] bursts) { s.Set("emission", "bursts", bursts); }
+            public MinMaxCurve rateOverTime { get => s.Get<MinMaxCurve>("emission"); set => s.Set("emission", value); }
+            public void SetBursts(Burst[] bursts) { s.Set("emission", bursts); }
         }
         public struct ShapeModule
         {
             internal ParticleSystem s;
-            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("shape", n); }
-            void S(object v, [CallerMemberName] string n = null) { s.Set("shape", n, v); }
-            public float radius { get => G<float>(); set => S(value); }
-            public float radiusThickness { get => G<float>(); set => S(value); }
-            public ParticleSystemShapeType shapeType { get => G<ParticleSystemShapeType>(); set => S(value); }
+            public float radius { get => s.Get<float>("shape"); set => s.Set("shape", value); }
+            public float radiusThickness { get => s.Get<float>("shape"); set => s.Set("shape", value); }
+            public ParticleSystemShapeType shapeType { get => s.Get<ParticleSystemShapeType>("shape"); set => s.Set("shape", value); }
         }
         public struct ColorOverLifetimeModule
         {
             internal ParticleSystem s;
-            public bool enabled { get => s.Get<bool>("color", "enabled"); set => s.Set("color", "enabled", value); }
-            public MinMaxGradient color { get => s.Get<MinMaxGradient>("color", "color"); set => s.Set("color", "color", value); }
+            public bool enabled { get => s.Get<bool>("color"); set => s.Set("color", value); }
+            public MinMaxGradient color { get => s.Get<MinMaxGradient>("color"); set => s.Set("color", value); }
         }
         public struct SizeOverLifetimeModule
         {
             internal ParticleSystem s;
-            public bool enabled { get => s.Get<bool>("size", "enabled"); set => s.Set("size", "enabled", value); }
-            public MinMaxCurve size { get => s.Get<MinMaxCurve>("size", "size"); set => s.Set("size", "size", value); }
+            public bool enabled { get => s.Get<bool>("size"); set => s.Set("size", value); }
+            public MinMaxCurve size { get => s.Get<MinMaxCurve>("size"); set => s.Set("size", value); }
         }
         public struct VelocityOverLifetimeModule
         {
             internal ParticleSystem s;
-            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("velocity", n); }
-            void S(object v, [CallerMemberName] string n = null) { s.Set("velocity", n, v); }
-            public bool enabled { get => G<bool>(); set => S(value); }
-            public MinMaxCurve x { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve y { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve radial { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve orbitalZ { get => G<MinMaxCurve>(); set => S(value); }
-            public ParticleSystemSimulationSpace space { get => G<ParticleSystemSimulationSpace>(); set => S(value); }
+            public bool enabled { get => s.Get<bool>("velocity"); set => s.Set("velocity", value); }
+            public MinMaxCurve x { get => s.Get<MinMaxCurve>("velocity"); set => s.Set("velocity", value); }
+            public MinMaxCurve y { get => s.Get<MinMaxCurve>("velocity"); set => s.Set("velocity", value); }
+            public MinMaxCurve radial { get => s.Get<MinMaxCurve>("velocity"); set => s.Set("velocity", value); }
+            public MinMaxCurve orbitalZ { get => s.Get<MinMaxCurve>("velocity"); set => s.Set("velocity", value); }
+            public ParticleSystemSimulationSpace space { get => s.Get<ParticleSystemSimulationSpace>("velocity"); set => s.Set("velocity", value); }
         }
         public struct NoiseModule
         {
             internal ParticleSystem s;
-            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("noise", n); }
-            void S(object v, [CallerMemberName] string n = null) { s.Set("noise", n, v); }
-            public bool enabled { get => G<bool>(); set => S(value); }
-            public float frequency { get => G<float>(); set => S(value); }
-            public MinMaxCurve strength { get => G<MinMaxCurve>(); set => S(value); }
-            public MinMaxCurve scrollSpeed { get => G<MinMaxCurve>(); set => S(value); }
-            public ParticleSystemNoiseQuality quality { get => G<ParticleSystemNoiseQuality>(); set => S(value); }
+            public bool enabled { get => s.Get<bool>("noise"); set => s.Set("noise", value); }
+            public float frequency { get => s.Get<float>("noise"); set => s.Set("noise", value); }
+            public MinMaxCurve strength { get => s.Get<MinMaxCurve>("noise"); set => s.Set("noise", value); }
+            public MinMaxCurve scrollSpeed { get => s.Get<MinMaxCurve>("noise"); set => s.Set("noise", value); }
+            public ParticleSystemNoiseQuality quality { get => s.Get<ParticleSystemNoiseQuality>("noise"); set => s.Set("noise", value); }
         }
         public struct TrailModule
         {
             internal ParticleSystem s;
-            T G<T>([CallerMemberName] string n = null) { return s.Get<T>("trails", n); }
-            void S(object v, [CallerMemberName] string n = null) { s.Set("trails", n, v); }
-            public bool enabled { get => G<bool>(); set => S(value); }
-            public bool dieWithParticles { get => G<bool>(); set => S(value); }
-            public bool inheritParticleColor { get => G<bool>(); set => S(value); }
-            public bool sizeAffectsWidth { get => G<bool>(); set => S(value); }
-            public float ratio { get => G<float>(); set => S(value); }
-            public MinMaxCurve lifetime { get => G<MinMaxCurve>(); set => S(value); }
+            public bool enabled { get => s.Get<bool>("trails"); set => s.Set("trails", value); }
+            public bool dieWithParticles { get => s.Get<bool>("trails"); set => s.Set("trails", value); }
+            public bool inheritParticleColor { get => s.Get<bool>("trails"); set => s.Set("trails", value); }
+            public bool sizeAffectsWidth { get => s.Get<bool>("trails"); set => s.Set("trails", value); }
+            public float ratio { get => s.Get<float>("trails"); set => s.Set("trails", value); }
+            public MinMaxCurve lifetime { get => s.Get<MinMaxCurve>("trails"); set => s.Set("trails", value); }
         }
     }
 
