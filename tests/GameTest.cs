@@ -69,8 +69,8 @@ namespace DefenseMap.Tests
         {
             Camera cam = Camera.main;
             Vector2 offset = point - (Vector2)cam.transform.position;
-            Engine.SetMouse((cam.rect.x + cam.rect.width * (offset.x / (cam.orthographicSize * cam.aspect) * .5f + .5f)) * 1600,
-                (cam.rect.y + cam.rect.height * (offset.y / cam.orthographicSize * .5f + .5f)) * 900);
+            Engine.SetMouse((cam.rect.x + cam.rect.width * (offset.x / (cam.orthographicSize * cam.aspect) * .5f + .5f)) * Engine.ScreenWidth,
+                (cam.rect.y + cam.rect.height * (offset.y / cam.orthographicSize * .5f + .5f)) * Engine.ScreenHeight);
         }
         protected static EnemyController[] Enemies(int room) { return EnemyController.Active.Where(e => e && e.Room == room).ToArray(); }
     }
