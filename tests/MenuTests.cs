@@ -18,6 +18,8 @@ namespace DefenseMap.Tests
             Launch();
             Assert.Contains("TRADITIONAL\n● SAVED", Screen);
             Assert.Contains("SIMPLIFIED\n○", Screen);
+            Click("ENGLISH");
+            Assert.Contains("Permanent Growth　HP +100 per level　　attack +10 per level　　defense +3 per level　　Available Talent Points", Screen);
         }
 
         [Fact]
