@@ -96,10 +96,10 @@ public class EnemyController : MonoBehaviour {
     }
     public void Stun(float seconds){stunUntil=Mathf.Max(stunUntil,Time.time+seconds);GameBootstrap.Instance.Hud.FloatText(transform.position,"眩晕",Color.yellow);RuntimeAudio.Play("stun",.16f,.15f);}
     /// <summary>
-    /// Overlapping slows keep the strongest factor and the latest end time. slowFactor is never
-    /// reset, so after the first slow the lowest factor seen stays in force for later slows.
+    /// Overlapping slows keep the strongest factor and the latest end time. A slow after the last
+    /// one has run out takes its own factor.
     /// </summary>
-    public void Slow(float factor,float seconds){slowFactor=Mathf.Min(slowFactor,factor);slowUntil=Mathf.Max(slowUntil,Time.time+seconds);GameBootstrap.Instance.Hud.FloatText(transform.position,"减速",Color.cyan);RuntimeAudio.Play("slow",.14f,.2f);}
+    public void Slow(float factor,float seconds){slowFactor=Time.time<slowUntil?Mathf.Min(slowFactor,factor):factor;slowUntil=Mathf.Max(slowUntil,Time.time+seconds);GameBootstrap.Instance.Hud.FloatText(transform.position,"减速",Color.cyan);RuntimeAudio.Play("slow",.14f,.2f);}
     public void Pull(Vector2 center, float speed = 1000f){BeginForcedMovement(center,speed);}
     /// <summary>
     /// The distance argument is not used. The enemy is pulled all the way to the center.

@@ -88,7 +88,7 @@ namespace DefenseMap
             heroObject.AddComponent<ActorAnimator>().Initialize(walkPrefix, attackPrefix);
             Hero = heroObject.AddComponent<HeroController>();
             Hero.Initialize(heroClass);
-            var cameraFollow = Camera.main.gameObject.GetComponent<CameraFollow>() ?? Camera.main.gameObject.AddComponent<CameraFollow>();
+            var cameraFollow = Camera.main.gameObject.GetComponent<CameraFollow>(); if (!cameraFollow) cameraFollow = Camera.main.gameObject.AddComponent<CameraFollow>();
             cameraFollow.target = heroObject.transform;
             Hud.Bind(Hero, Waves, Home);
             Hud.ShowTalentTree(true);

@@ -358,7 +358,7 @@ namespace DefenseMap
                     LocalizedUIText source = optionText.GetComponent<LocalizedUIText>();
                     if (source) source.enabled = false;
                 }
-                Outline frame = option.GetComponent<Outline>() ?? option.gameObject.AddComponent<Outline>();
+                Outline frame = option.GetComponent<Outline>(); if (!frame) frame = option.gameObject.AddComponent<Outline>();
                 frame.effectColor = accents[index];
                 frame.effectDistance = new Vector2(3, -3);
                 // The card background is 12% of the accent blended into a near-black green, so
@@ -1041,6 +1041,8 @@ namespace DefenseMap
             }
             if (talentPanel)
             {
+                if (settingsLauncherRect)
+                    settingsLauncherRect.anchoredPosition = new Vector2(-18, -88);
                 Destroy(talentPanel);
                 talentPanel = null;
             }
@@ -1411,7 +1413,7 @@ namespace DefenseMap
 
         private void GoldOutline(GameObject go)
         {
-            Outline outline = go.GetComponent<Outline>() ?? go.AddComponent<Outline>();
+            Outline outline = go.GetComponent<Outline>(); if (!outline) outline = go.AddComponent<Outline>();
             outline.effectColor = line;
             outline.effectDistance = new Vector2(1, -1);
         }
@@ -1899,7 +1901,7 @@ namespace DefenseMap
             // A white normal colour keeps the Image's own tint as the base. Hover and press blend
             // it toward the accent.
             var colors = panel.colors; colors.normalColor = Color.white; colors.highlightedColor = Color.Lerp(Color.white, accent, 0.28f); colors.pressedColor = Color.Lerp(Color.white, accent, 0.48f); colors.selectedColor = colors.highlightedColor; panel.colors = colors;
-            Outline frame = panel.GetComponent<Outline>() ?? panel.gameObject.AddComponent<Outline>();
+            Outline frame = panel.GetComponent<Outline>(); if (!frame) frame = panel.gameObject.AddComponent<Outline>();
             frame.effectColor = new Color(accent.r, accent.g, accent.b, 0.95f);
             frame.effectDistance = new Vector2(2, -2);
             GameObject top = new GameObject("Difficulty Accent", typeof(RectTransform), typeof(Image));
@@ -1946,7 +1948,7 @@ namespace DefenseMap
             Button panel = Button("", parent, pos, new Vector2(350, 520), click, 17);
             panel.GetComponent<Image>().color = Color.Lerp(new Color(0.018f, 0.04f, 0.028f, 0.99f), accent, 0.07f);
             var colors = panel.colors; colors.normalColor = Color.white; colors.highlightedColor = Color.Lerp(Color.white, accent, 0.24f); colors.pressedColor = Color.Lerp(Color.white, accent, 0.42f); colors.selectedColor = colors.highlightedColor; panel.colors = colors;
-            Outline border = panel.GetComponent<Outline>() ?? panel.gameObject.AddComponent<Outline>();
+            Outline border = panel.GetComponent<Outline>(); if (!border) border = panel.gameObject.AddComponent<Outline>();
             border.effectColor = new Color(accent.r, accent.g, accent.b, 0.92f);
             border.effectDistance = new Vector2(2, -2);
             GameObject top = new GameObject("Class Accent", typeof(RectTransform), typeof(Image));

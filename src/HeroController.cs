@@ -425,10 +425,11 @@ public class HeroController : MonoBehaviour
     }
     /// <summary>
     /// The amount added is recorded so that exactly that much is taken away again, even if level
-    /// attack changes meanwhile.
+    /// attack changes meanwhile. A rebirth meanwhile has already cleared it with runAttack, so it
+    /// is not taken away twice.
     /// </summary>
-    IEnumerator TempAttack(float percent,float seconds){RuntimeAudio.Play("passive_proc",.17f,.22f);int add=Mathf.FloorToInt(BaseAttackForPercent()*percent);runAttack+=add;RecalculateStats(false);yield return new WaitForSeconds(seconds);runAttack-=add;RecalculateStats(false);}
-    IEnumerator TempFlatAttack(int value,float seconds){RuntimeAudio.Play("passive_proc",.17f,.22f);runAttack+=value;RecalculateStats(false);yield return new WaitForSeconds(seconds);runAttack-=value;RecalculateStats(false);}
+    IEnumerator TempAttack(float percent,float seconds){RuntimeAudio.Play("passive_proc",.17f,.22f);int add=Mathf.FloorToInt(BaseAttackForPercent()*percent),rebirths=GameBootstrap.Instance.Rebirths;runAttack+=add;RecalculateStats(false);yield return new WaitForSeconds(seconds);if(rebirths==GameBootstrap.Instance.Rebirths)runAttack-=add;RecalculateStats(false);}
+    IEnumerator TempFlatAttack(int value,float seconds){RuntimeAudio.Play("passive_proc",.17f,.22f);int rebirths=GameBootstrap.Instance.Rebirths;runAttack+=value;RecalculateStats(false);yield return new WaitForSeconds(seconds);if(rebirths==GameBootstrap.Instance.Rebirths)runAttack-=value;RecalculateStats(false);}
     /// <summary>
     /// The "#active" key means only one coroutine runs per source. A new proc only pushes the end
     /// time back, so the same source never stacks.

@@ -817,11 +817,18 @@ public static void AnimatePortal(GameObject portal, Color color, float radius, f
             return;
         }
 
-        // Adding the component can fail; for example, Unity does not allow two components of one
-        // type when that type disallows multiples. Any exception is only logged, so a visual
-        // failure never interrupts gameplay code.
+        // Unity allows one TrailRenderer per object, so each further trail goes on a child at the
+        // same spot. Any exception is only logged, so a visual failure never interrupts gameplay
+        // code.
         try
         {
+            if (target.GetComponent<TrailRenderer>())
+            {
+                var layer = new GameObject("Trail Layer");
+                layer.transform.SetParent(target.transform, false);
+                target = layer;
+            }
+
             var trail = target.AddComponent<TrailRenderer>();
             if (!trail)
             {
@@ -1067,6 +1074,7 @@ public static void AnimatePortal(GameObject portal, Color color, float radius, f
         private float start;
         private Color color;
         private SpriteRenderer rendererRef;
+        public Vector3 shape = Vector3.one;
 
         public void Setup(float finalSize, float seconds, Color tint)
         {
@@ -1086,7 +1094,7 @@ public static void AnimatePortal(GameObject portal, Color color, float radius, f
             float t = (Time.time - start) / duration;
             if (t >= 1f) { Destroy(gameObject); return; }
             float eased = 1f - Mathf.Pow(1f - t, 3f);
-            transform.localScale = Vector3.one * size * eased;
+            transform.localScale = shape * size * eased;
             if (rendererRef)
             {
                 rendererRef.color = new Color(color.r, color.g, color.b, (1f - t) * color.a);
@@ -1128,9 +1136,8 @@ public static void AnimatePortal(GameObject portal, Color color, float radius, f
             {
                 wake.transform.rotation = Quaternion.Euler(0f, 0f,
                     Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg);
-                // This scale replaces the one EffectPulse set in Setup, but EffectPulse's Update
-                // overwrites it on the next frame.
-                wake.transform.localScale = new Vector3(0.65f, 1f, 1f);
+                // EffectPulse's Update grows the ring in this squashed shape.
+                wake.GetComponent<EffectPulse>().shape = new Vector3(0.65f, 1f, 1f);
             }
 
             // Post-increment: the index is tested before it rises, so a white burst fires on rings

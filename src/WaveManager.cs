@@ -42,7 +42,8 @@ public class WaveManager : MonoBehaviour {
  public bool ForceWave(){if(InstantLocked||(CurrentWave>=10&&spawnJobs==0)||!GameBootstrap.Instance.SpendGold(10000))return false;InstantLocked=true;if(spawnJobs>0)fastWave=CurrentWave;else StartWave(Mathf.Max(1,CurrentWave+1));return true;}
  public void NotifyDeath(EnemyController enemy){}
  /// <summary>
- /// 3 s tone rising from 170 to 520 Hz. The clip is destroyed after 3.2 s, once playback has ended.
+ /// 3 s tone rising from 170 to 520 Hz: the phase is the integral of that frequency, 170 + 350t/3.
+ /// The clip is destroyed after 3.2 s, once playback has ended.
  /// </summary>
- void PlayWaveHorn(){int count=22050*3;var clip=AudioClip.Create("Wave horn",count,1,22050,false);var data=new float[count];for(int i=0;i<count;i++){float t=i/22050f;float fade=1-t/3;float frequency=170+350*t/3;data[i]=Mathf.Sin(2*Mathf.PI*frequency*t)*.045f*fade;}clip.SetData(data,0);RuntimeAudio.PlayClip(clip,.70f);Destroy(clip,3.2f);}
+ void PlayWaveHorn(){int count=22050*3;var clip=AudioClip.Create("Wave horn",count,1,22050,false);var data=new float[count];for(int i=0;i<count;i++){float t=i/22050f;float fade=1-t/3;float phase=170*t+175*t*t/3;data[i]=Mathf.Sin(2*Mathf.PI*phase)*.045f*fade;}clip.SetData(data,0);RuntimeAudio.PlayClip(clip,.70f);Destroy(clip,3.2f);}
 }}

@@ -127,9 +127,18 @@ namespace DefenseMap.Tests
             Assert.Equal(1 + 5, Hero.SkillPoints);
             Press(KeyCode.R);
             Assert.Equal(100, Hero.Level);
+            foreach (string id in new[] { "a1", "a2", "a3", "a4", "a5", "a6", "a7", "a8", "a9", "a10", "a11" }) Assert.True(Game.LearnTalent(TalentSystem.All.Single(t => t.id == id)), id);
+            var enemy = Game.SpawnEnemy(new EnemyStats(EnemyKind.Training, 1000000000, 0, 0, 0, 0, 0, 10), 4, GameData.Rooms[4].center);
+            int attack = Hero.Attack;
+            for (int i = 0; i < 600 && Hero.Attack == attack; i++) Hero.Hit(enemy, 1);
+            Assert.True(Hero.Attack > attack);
             Game.RebirthBooks = 1;
             Press(KeyCode.R);
             Assert.Equal((1, 1, 0, 1, 1000), (Hero.Level, Game.Rebirths, Game.RebirthBooks, Hero.SkillPoints, Hero.MaxHp));
+            // A temporary attack bonus that was running at the rebirth ends without taking its amount from the reborn hero.
+            attack = Hero.Attack;
+            Wait(5.1f);
+            Assert.Equal(attack, Hero.Attack);
             Hero.GainExperience(100);
             Assert.Equal(1000 + 132, Hero.MaxHp);
         }
